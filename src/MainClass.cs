@@ -360,6 +360,7 @@ namespace dorveBex
 						return m_ie;
 					}else{
 						m_ie = new InternetExplorerClass();
+						m_ie.NewWindow3 += ie_NewWindow3;
 						m_ie.Visible = true;
 						return m_ie;
 					}
@@ -368,6 +369,7 @@ namespace dorveBex
 					if (IsAliveLocalIe(uInfo)) return uInfo.m_ie;
 					// まだ開かれてない場合は新しく開く
 					uInfo.m_ie = new InternetExplorerClass();
+					uInfo.m_ie.NewWindow3 += ie_NewWindow3;
 					uInfo.m_ie.Visible = true;
 					return uInfo.m_ie;
 				}
@@ -1628,7 +1630,7 @@ namespace dorveBex
 							int[] mp = GetMizuhoPasswd(doc);
 							if (mp!=null){
 								string[] str = GetMizuhoPasswdValue(mp,uInfo.ExePasswdMap);
-								InputParam(doc,str,"input\tname\tAnshu2,Anshu2_2,Anshu2_3,Anshu2_4");
+								InputParam(doc,str,"input\tname\tAnshu2\tAnshu2_2\tAnshu2_3\tAnshu2_4");
 							}
 						// テーブルの数字を取得する
 						}else if (uInfo.ExePasswdType==4){
