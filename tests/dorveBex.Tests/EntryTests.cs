@@ -59,6 +59,7 @@ namespace dorveBex.Tests {
 			Assert.Equal("op12", XmlUtil.GetInnerText(logs[0], "Text", ""));
 			Assert.Equal("op3", XmlUtil.GetInnerText(logs[9], "Text", ""));
 			Assert.NotEqual("", XmlUtil.GetInnerText(logs[0], "Date", ""));
+			Directory.Delete(dir, true);
 		}
 
 		[Fact]
