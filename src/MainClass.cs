@@ -952,14 +952,14 @@ namespace dorveBex
 				if (m_ie!=null){
 					try{
 						var b = m_ie.Visible;
-					}catch{}
+					}catch{ return null; }
 					return m_ie;
 				}
 			}else{
 				if (uInfo!=null && uInfo.m_ie!=null){
 					try{
 						var b = uInfo.m_ie.Visible;
-					}catch{}
+					}catch{ return null; }
 					return uInfo.m_ie;
 				}
 			}
@@ -1665,6 +1665,7 @@ namespace dorveBex
 							InputSinkinBobPasswd(doc,uInfo.ExePasswdId,uInfo.ExePasswdMap);
 						}
 					}
+					Marshal.ReleaseComObject(doc);
 				}catch{
 				}
 			}
@@ -1876,25 +1877,24 @@ namespace dorveBex
 		}
 		// カラム情報に追加
 		public void AddColumnInfo(ColumnInfo cInfo,XmlNode pNode){
-			if (cInfo!=null && pNode!=null){
-				XmlNode wNode = pNode.SelectSingleNode("Col[Title="+XPathLiteral(cInfo.Title)+"]");
-				if (wNode!=null){
-					cInfo.Style = new int[cInfo.Span];
-					cInfo.SubTitle = new string[cInfo.Span];
-					cInfo.Width = new int[cInfo.Span];
-					XmlNode wNode2 = wNode.SelectSingleNode("Subs");
-					for (int i=0;i<cInfo.Span;i++){
-						if (wNode2==null){
-							cInfo.SubTitle[i] = cInfo.Title;
-							cInfo.Style[i] = 0;
-						}else{
-							int no=i;
-							if (i>=wNode2.ChildNodes.Count) no=0;
-							
-							cInfo.SubTitle[i] = XmlUtil.GetInnerText(wNode2.ChildNodes[no],"Title","");
-							cInfo.Style[i] = XmlUtil.GetInnerInt(wNode2.ChildNodes[no],"Style",0);
-							cInfo.Width[i] = XmlUtil.GetInnerInt(wNode2.ChildNodes[no],"Width",60);
-						}
+			if (cInfo!=null){
+				XmlNode wNode = (pNode==null) ? null : pNode.SelectSingleNode("Col[Title="+XPathLiteral(cInfo.Title)+"]");
+				cInfo.Style = new int[cInfo.Span];
+				cInfo.SubTitle = new string[cInfo.Span];
+				cInfo.Width = new int[cInfo.Span];
+				XmlNode wNode2 = (wNode==null) ? null : wNode.SelectSingleNode("Subs");
+				for (int i=0;i<cInfo.Span;i++){
+					if (wNode2==null || wNode2.ChildNodes.Count==0){
+						cInfo.SubTitle[i] = cInfo.Title;
+						cInfo.Style[i] = 0;
+						cInfo.Width[i] = 60;
+					}else{
+						int no=i;
+						if (i>=wNode2.ChildNodes.Count) no=0;
+						
+						cInfo.SubTitle[i] = XmlUtil.GetInnerText(wNode2.ChildNodes[no],"Title","");
+						cInfo.Style[i] = XmlUtil.GetInnerInt(wNode2.ChildNodes[no],"Style",0);
+						cInfo.Width[i] = XmlUtil.GetInnerInt(wNode2.ChildNodes[no],"Width",60);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ namespace SHDocVw {
 			m_state = tagREADYSTATE.READYSTATE_COMPLETE;
 		}
 		// The page's document stays one object, its contents following each page loaded.
-		public object Document { get { return m_doc; } }
+		public object Document { get { Alive(); return m_doc; } }
 		public bool Busy { get { return false; } }
 		public tagREADYSTATE ReadyState { get { return m_state; } }
 		public bool Visible { get { Alive(); return m_visible; } set { Alive(); m_visible = value; } }

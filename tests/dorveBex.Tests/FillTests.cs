@@ -62,6 +62,7 @@ namespace dorveBex.Tests {
 				}
 				Assert.Equal("L1,L2,L3,P1,P2", string.Join(",", "abcde".Select(c => t.Value(c.ToString()))));
 				t.Main.currentie.Quit();
+				t.Main.SetLoginPasswd(t.Form.m_cur);
 				t.Click("ログイン");
 				Assert.False(t.Button("ログイン").Visible);
 			}
