@@ -23,10 +23,4 @@ namespace dorveBex {
 			m_log.Save();
 		}
 	}
-
-	/// <summary>
-	/// NewWindow2イベントの引数
-	/// </summary>
-	public class WebBrowserNewWindow2EventArgs : System.ComponentModel.CancelEventArgs {
-	}
 }

@@ -15,4 +15,10 @@ namespace dorveBex {
 	/// </summary>
 	public delegate void WebBrowserNewWindow2EventHandler(object sender, WebBrowserNewWindow2EventArgs e);
 
+	/// <summary>
+	/// NewWindow2イベントの引数
+	/// </summary>
+	public class WebBrowserNewWindow2EventArgs : System.ComponentModel.CancelEventArgs {
+	}
+
 }
