@@ -312,7 +312,7 @@ namespace dorveBex
 		{
 		}
 		// IEの解放
-		public void ReleaseExproer(UrlInfo uInfo){
+		public void ReleaseExplorer(UrlInfo uInfo){
 			try{
 				if (uInfo!=null && uInfo.m_ie!=null){
 					Marshal.ReleaseComObject(uInfo.m_ie);
@@ -329,7 +329,7 @@ namespace dorveBex
 			try{
 				if (m_ie!=null) { bool visible = m_ie.Visible; }
 			}catch{
-				ReleaseExproer(null);
+				ReleaseExplorer(null);
 				CurrentTitle="";
 				m_form1.ButtonAllHide();
 			}
@@ -341,7 +341,7 @@ namespace dorveBex
 			try{
 				if (uInfo.m_ie!=null) { bool visible = uInfo.m_ie.Visible; }
 			}catch{
-				ReleaseExproer(uInfo);
+				ReleaseExplorer(uInfo);
 				CurrentTitle="";
 				m_form1.ButtonAllHide();
 			}
