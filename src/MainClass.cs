@@ -495,9 +495,8 @@ namespace dorveBex
 		public void SetInputValue(HTMLInputElement inp,string pvalue){
 			// チェックボタンの場合は違う設定
 			if (inp.type=="checkbox"){
-				HTMLInputElementClass hie = (HTMLInputElementClass)inp;
 				try{
-					hie.@checked = System.Convert.ToBoolean(pvalue);
+					inp.@checked = System.Convert.ToBoolean(pvalue);
 				}catch{}
 			}else{
 				inp.value = pvalue;
@@ -723,8 +722,7 @@ namespace dorveBex
 		public void InputParam(HTMLDocument doc,string sdata,string tag){
 			// ログイン
 			if (tag!="" && sdata!=""){
-				string stag = tag;
-				string[] sdata2 = stag.Split('\t');
+				string[] sdata2 = tag.Split('\t');
 				// ID指定が３つ
 				if (sdata2.Length==3 && sdata2[0]!="" && sdata2[1]!="" && sdata2[2]!=""){
 					InputData(doc,sdata2[0],sdata2[1],sdata2[2],sdata);
@@ -1271,8 +1269,7 @@ namespace dorveBex
 		}
 		public void InputCibaBankPasswd(HTMLDocument doc, string ExePasswdId,string ExePasswdMap){
 			string[] pm = ExePasswdMap.Split(',');
-			string[] pmap = new string[4];
-			pmap = pm[2].Split('/');
+			string[] pmap = pm[2].Split('/');
 			int[] kaisu = new int[4]{0,0,0,0};
 			char[] cjunk = "\r\n ".ToCharArray();
 			int kaisuCnt=0;
@@ -1336,8 +1333,7 @@ namespace dorveBex
 							try{
 								selno[1]= System.Convert.ToInt32(s1);
 								string[] pm = ExePasswdMap.Split(',');
-								string[] pmap = new string[4];
-								pmap = pm[2].Split('/');
+								string[] pmap = pm[2].Split('/');
 								string spass = pmap[selno[0]-1] + pmap[selno[1]-1];
 								return spass;
 							}catch{
@@ -1350,14 +1346,12 @@ namespace dorveBex
 		}
 		public void SetGunmaBankPasswd(HTMLDocument doc,int[] selno,string ExePasswdId,string ExePasswdMap){
 			string[] pm = ExePasswdMap.Split(',');
-			string[] pmap = new string[4];
-			pmap = pm[2].Split('/');
+			string[] pmap = pm[2].Split('/');
 		}
 		public void InputSinkinBobPasswd(HTMLDocument doc, string ExePasswdId, string ExePasswdMap){
 			
 			string[] pm = ExePasswdMap.Split(',');
-			string[] pmap = new string[4];
-			pmap = pm[2].Split('/');
+			string[] pmap = pm[2].Split('/');
 			int kaisu = -1;
 			char[] cjunk = "\r\n ".ToCharArray();
 			int kaisuCnt=0;
