@@ -354,7 +354,7 @@ namespace dorveBex
 			try{
 				/// 個別に開く設定がOFFなら
 				if (!Program.m_util.GetProfileBool("Passwd","IndividualOpen",false)){
-					// IEが迂回中なら
+					// IEが起動中なら
 					if (IsAliveGlobalIe()){
 						m_ie.Visible = true;
 						return m_ie;
@@ -365,7 +365,7 @@ namespace dorveBex
 						return m_ie;
 					}
 				}else{
-					// 迂回中なら
+					// 起動中なら
 					if (IsAliveLocalIe(uInfo)) return uInfo.m_ie;
 					// まだ開かれてない場合は新しく開く
 					uInfo.m_ie = new InternetExplorerClass();
