@@ -2035,7 +2035,7 @@ namespace dorveBex
 			}
 		}
 		/// <summary>
-		/// ファインンスの更新待ち
+		/// ウィンドウが開くのを待つ
 		/// </summary>
 		/// <param name="pname"></param>
 		/// <param name="wname"></param>
